@@ -4,10 +4,7 @@ using System.ComponentModel;
 using System.Net.Sockets;
 using Rebex;
 using Rebex.IO;
-using Rebex.IO.Compression;
 using Rebex.Net;
-using Rebex.Security.Certificates;
-using Rebex.Security.Cryptography;
 
 namespace Rebex.Samples
 {
