@@ -77,9 +77,9 @@ namespace Rebex.Samples
 						return 0;
 					}
 
-					// Wraps to index 0 only when the tail segment was filled completely. A short
-					// read ends this call.
-					if (read == toRead)
+					// Wraps to index 0 only when the tail segment was filled completely and more is
+					// wanted. A short read ends this call.
+					if (read == toRead && read < count)
 					{
 						count -= read;
 						read += stream.Read(_buffer, 0, count);
