@@ -47,8 +47,8 @@ namespace Rebex.TerminalEmulation
 	public class VirtualTerminal
 	{
 		// pixels a character cell takes in a picture
-		internal const int CellWidth = 8;
-		internal const int CellHeight = 16;
+		private const int CellWidth = 8;
+		private const int CellHeight = 16;
 
 		// the 16 colours of the ANSI palette, as RGB
 		private static readonly int[] Palette =
