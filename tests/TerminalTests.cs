@@ -76,6 +76,16 @@ public class TerminalTests
 			Assert.Equal(ok, options.IgnoreSubstituteCharacter);
 			Assert.Equal(ok, options.ImplicitCarriageReturnInLinefeed);
 		}
+
+		// an encoding that the list does not show is kept on OK
+		TerminalOptions none = new TerminalOptions();
+		none.Encoding = null;
+		using (Options dialog = new Options(none))
+		{
+			dialog.Show();
+			((Button)dialog.Controls["btnOk"]).PerformClick();
+		}
+		Assert.Null(none.Encoding);
 	}
 
 	/// <summary>

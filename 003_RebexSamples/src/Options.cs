@@ -247,7 +247,8 @@ namespace Rebex.Samples
 
 		private Encoding Encoding
 		{
-			get { return ((EncodingElement)cbEncoding.SelectedItem).Encoding; }
+			// With nothing selected, the options' own encoding is kept.
+			get { return cbEncoding.SelectedItem == null ? _options.Encoding : ((EncodingElement)cbEncoding.SelectedItem).Encoding; }
 			set
 			{
 				// Cleared first so that an encoding missing from the list, or a null one, leaves
