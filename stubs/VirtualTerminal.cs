@@ -155,19 +155,18 @@ namespace Rebex.TerminalEmulation
 		{
 			TerminalScreen.Cell[][] cells = Screen.Cells;
 			using (Font font = new Font(FontFamily.GenericMonospace, 12f, GraphicsUnit.Pixel))
+			using (SolidBrush brush = new SolidBrush(Color.Black))
 			{
 				for (int r = 0; r < cells.Length; r++)
 				{
 					for (int c = 0; c < cells[r].Length; c++)
 					{
 						int colors = Colors(cells[r][c].Attribute);
-						using (SolidBrush brush = new SolidBrush(Color.FromArgb(255, Color.FromArgb(Palette[colors >> 4]))))
-						{
-							graphics.FillRectangle(brush, c * CellWidth, r * CellHeight, CellWidth, CellHeight);
-							brush.Color = Color.FromArgb(255, Color.FromArgb(Palette[colors & 15]));
-							if (cells[r][c].Char != ' ')
-								graphics.DrawString(cells[r][c].Char.ToString(), font, brush, c * CellWidth, r * CellHeight + 1, StringFormat.GenericTypographic);
-						}
+						brush.Color = Color.FromArgb(255, Color.FromArgb(Palette[colors >> 4]));
+						graphics.FillRectangle(brush, c * CellWidth, r * CellHeight, CellWidth, CellHeight);
+						brush.Color = Color.FromArgb(255, Color.FromArgb(Palette[colors & 15]));
+						if (cells[r][c].Char != ' ')
+							graphics.DrawString(cells[r][c].Char.ToString(), font, brush, c * CellWidth, r * CellHeight + 1, StringFormat.GenericTypographic);
 					}
 				}
 			}
