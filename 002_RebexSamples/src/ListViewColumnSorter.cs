@@ -27,7 +27,7 @@ namespace Rebex.Samples {
 			// Items without an SftpItem tag sort before every tagged item, and two untagged items
 			// compare equal, so they stay grouped at the top.
 			if (sftp_item_x == null)
-				return ((sftp_item_y == null) ? (0) : (-1));
+				return (sftp_item_y == null) ? 0 : -1;
 			else
 				if (sftp_item_y == null)
 					return 1;
