@@ -222,8 +222,7 @@ namespace Rebex.Samples
 		{
 			for (var i = 0; i < _encodingNames.Length; ++i)
 			{
-				var el = new EncodingElement(_encodingNames[i]);
-				cbEncoding.Items.Add(el);
+				cbEncoding.Items.Add(new EncodingElement(_encodingNames[i]));
 			}
 
 			cbAutoWrapMode.DataSource = Enum.GetValues(typeof(AutoWrapMode));
